@@ -1,0 +1,4 @@
+// a color scheme the scenes can switch to
+public class AppSkin {
+	public string skinName;
+}

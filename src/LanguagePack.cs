@@ -1,0 +1,4 @@
+// the strings of one language
+public class LanguagePack {
+	public string languageName;
+}

@@ -1,0 +1,4 @@
+// a music style
+public class SoundPack {
+	public string packName;
+}

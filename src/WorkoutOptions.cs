@@ -1,0 +1,5 @@
+// how a workout is cued
+public class WorkoutOptions {
+	public int primaryVisualCue;
+	public int audioTheme;
+}

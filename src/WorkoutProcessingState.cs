@@ -1,0 +1,5 @@
+public enum WorkoutProcessingState {
+	stopped,
+	inprocess,
+	paused
+}
