@@ -558,9 +558,7 @@ public class ApplicationController : MonoBehaviour
 		
 		notificationTarget.BroadcastMessage("delayDidChange", index , SendMessageOptions.DontRequireReceiver);
 		
-		// The session is rebuilt from workoutLevel here, whereas the other setters use
-		// breathingDifficulty.
-		activeSession = WorkoutSessionLibrary.sharedManager.sessionWithDifficultyAndExerciseMode(UserOptionsManager.sharedManager.workoutLevel, uS.exerciseModes);
+		activeSession = WorkoutSessionLibrary.sharedManager.sessionWithDifficultyAndExerciseMode(UserOptionsManager.sharedManager.breathingDifficulty, uS.exerciseModes);
 	}
 	
 	void loadSurveyAnswers(int num) {
