@@ -81,7 +81,8 @@ public class ApplicationController : MonoBehaviour
 		
 	
 		// load the last selected language
-		activeLanguage_ = languages[ languageIndexFromName(UserOptionsManager.sharedManager.language)];
+		int langIndex = languageIndexFromName(UserOptionsManager.sharedManager.language);
+		activeLanguage_ = languages[ langIndex != -1 ? langIndex : defaultLanguageIndex];
 
 	}
 	
@@ -288,7 +289,8 @@ public class ApplicationController : MonoBehaviour
 		
 		UserOptionsManager uS = UserOptionsManager.sharedManager;
 		 activeSoundPack_ = soundPacks[soundPackIndexFromName(UserOptionsManager.sharedManager.musicStyle)];
-		 activeLanguage_ = languages[ languageIndexFromName(UserOptionsManager.sharedManager.language)];
+		 int langIndex = languageIndexFromName(UserOptionsManager.sharedManager.language);
+		 activeLanguage_ = languages[ langIndex != -1 ? langIndex : defaultLanguageIndex];
 
 		notificationTarget.BroadcastMessage("foregroundVolumeDidChange", uS.foregroundVolume, SendMessageOptions.DontRequireReceiver);
 		notificationTarget.BroadcastMessage("backgroundVolumeDidChange", uS.backgroundVolume, SendMessageOptions.DontRequireReceiver);

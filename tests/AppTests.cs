@@ -44,11 +44,16 @@ public class AppTests {
 	}
 
 	[Fact]
-	public void anUnknownLanguageIsIgnoredAndAnUnknownMusicStyleFallsBackToTheFirstPack() {
+	public void anUnknownLanguageIsIgnoredOrFallsBackToTheDefaultAndAnUnknownMusicStyleToTheFirstPack() {
 		string s = Host.app("app languageDidChange Klingon", "app musicStyleDidChange polka");
 		Assert.DoesNotContain("notificationTarget languageDidChange", s);
 		Assert.Equal("English", UserOptionsManager.sharedManager.language);
 		Assert.Contains("log: calm", s);
+		PlayerPrefs.SetString("language", "Klingon");
+		s = Host.app();
+		Assert.Contains("notificationTarget appIsReady", s);
+		Assert.DoesNotContain("Exception", s);
+		Assert.Equal("English", app.activeLanguage.languageName);
 	}
 
 	[Fact]
