@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Xml.Serialization;
 using System.Text;
 using System.Collections;
@@ -53,9 +54,9 @@ public class Bootstrap : MonoBehaviour {
 	
 	IEnumerator startApp(bool forceAd) {
 		DateTime now = DateTime.UtcNow;
-		// The fallback date is parsed with the current culture, and a first run always counts as
-		// more than two days ago, so the promo shows.
-		DateTime last = DateTime.Parse(PlayerPrefs.GetString("last_run_date_" + appName, "1/1/2011"));
+		// The date is kept in the invariant culture, so a change of locale still reads it, and a first
+		// run always counts as more than two days ago, so the promo shows.
+		DateTime last = DateTime.Parse(PlayerPrefs.GetString("last_run_date_" + appName, "1/1/2011"), CultureInfo.InvariantCulture);
 		
 		
 
@@ -107,7 +108,7 @@ public class Bootstrap : MonoBehaviour {
 		
 		// Written after the promo step, so a run that quits during the three-second display
 		// doesn't reset the two-day timer.
-		PlayerPrefs.SetString("last_run_date_" + appName, DateTime.UtcNow.ToString());
+		PlayerPrefs.SetString("last_run_date_" + appName, DateTime.UtcNow.ToString(CultureInfo.InvariantCulture));
 	}
 	
 

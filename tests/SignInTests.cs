@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -13,7 +14,18 @@ public class SignInTests {
 		Assert.Contains("remoteMessaging shown\ntexture 64x48", first);
 		Assert.Contains("remoteMessaging hidden", first.Substring(first.IndexOf("texture")));
 		Assert.Contains("open http://Ez.com/h77d", first);
-		Assert.DoesNotContain("remoteMessaging shown", Host.play("wait 3"));
+		// the next launch in another locale reads the saved date
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("ar-SA");
+		string later;
+		try {
+			later = Host.play("wait 3");
+		}
+		finally {
+			CultureInfo.CurrentCulture = culture;
+		}
+		Assert.Contains("hider hidden", later);
+		Assert.DoesNotContain("remoteMessaging shown", later);
 		Assert.Contains("remoteMessaging shown", Host.play("Input touchCount 2"));
 		PlayerPrefs.SetString("last_run_date_yoga-weightloss", DateTime.UtcNow.AddDays(-2).ToString());
 		Assert.Contains("remoteMessaging shown", Host.play("wait 0"));
