@@ -74,7 +74,7 @@ static class Host {
 	// a launch with the saved login, the promo not due, reaches the app
 	public static string app(params string[] lines) {
 		PlayerPrefs.SetString("login_info", "ann@example.com\nyoga");
-		PlayerPrefs.SetString("last_run_date_yoga-weightloss", DateTime.UtcNow.ToString());
+		PlayerPrefs.SetString("last_run_date_yoga-weightloss", DateTime.UtcNow.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		return play(new[] { "wait 0" }.Concat(lines).ToArray());
 	}
 }

@@ -27,7 +27,7 @@ public class SignInTests {
 		Assert.Contains("hider hidden", later);
 		Assert.DoesNotContain("remoteMessaging shown", later);
 		Assert.Contains("remoteMessaging shown", Host.play("Input touchCount 2"));
-		PlayerPrefs.SetString("last_run_date_yoga-weightloss", DateTime.UtcNow.AddDays(-2).ToString());
+		PlayerPrefs.SetString("last_run_date_yoga-weightloss", DateTime.UtcNow.AddDays(-2).ToString(CultureInfo.InvariantCulture));
 		Assert.Contains("remoteMessaging shown", Host.play("wait 0"));
 	}
 
