@@ -122,7 +122,7 @@ public class Bootstrap : MonoBehaviour {
 	/// shape.
 	/// </summary>
 	public static bool isErrorImage(Texture tex) {
-		return (bool)tex && tex.name == string.Empty  && tex.height == 8 && tex.width == 8;
+		return tex && tex.name == string.Empty  && tex.height == 8 && tex.width == 8;
 	}
 	
  	public void didSelectSplash( ) {
