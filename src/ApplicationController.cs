@@ -385,7 +385,7 @@ public class ApplicationController : MonoBehaviour
 		// The first press only opens the pre-workout survey; askedFirst is then set, so the next
 		// press starts the workout. Later presses call bringUpSurvey again, but the panel stays
 		// hidden.
-		if(askedFirst) startWorkout();;
+		if(askedFirst) startWorkout();
 		bringUpSurvey(true);
 	}
 	
