@@ -214,14 +214,12 @@ public class ApplicationController : MonoBehaviour
 	
 	WorkoutOptions workoutOptionsFromUserOptions() {
 		UserOptionsManager usO = UserOptionsManager.sharedManager;
-		WorkoutOptions wO = new WorkoutOptions 
+		return new WorkoutOptions 
 			{
 				primaryVisualCue = usO.primaryVisualCue,
 				audioTheme = usO.audioTheme
 			}
 		;
-		
-		return wO;
 	}
 	
 	private string getAppUniqueId() {
@@ -501,33 +499,23 @@ public class ApplicationController : MonoBehaviour
 
 	public void workoutLevelDidChange(int level) {
 		
-		UserOptionsManager uS = UserOptionsManager.sharedManager;
-		
-		uS.workoutLevel = level;
+		UserOptionsManager.sharedManager.workoutLevel = level;
 	}
 		
 	public void workoutPattern_CourseDidChange(int pattern) {
-		UserOptionsManager uS = UserOptionsManager.sharedManager;
-		
-		uS.workoutPattern_course = pattern;
+		UserOptionsManager.sharedManager.workoutPattern_course = pattern;
 	}
 		
 	public void workoutTiming_CourseDidChange(int timing) {
-		UserOptionsManager uS = UserOptionsManager.sharedManager;
-		
-		uS.workoutTiming_course = timing;
+		UserOptionsManager.sharedManager.workoutTiming_course = timing;
 	}
 
 	public void workoutDuration_CourseDidChange(int duration) {
-		UserOptionsManager uS = UserOptionsManager.sharedManager;
-		
-		uS.workoutDuration_course = duration;
+		UserOptionsManager.sharedManager.workoutDuration_course = duration;
 	}
 	
 	public void anatomicalOpacityDidChange(float opacity) {
-		UserOptionsManager uS = UserOptionsManager.sharedManager;
-
-		uS.anatomicalOpacity = opacity;
+		UserOptionsManager.sharedManager.anatomicalOpacity = opacity;
 	}
 	
 	public void poseInfoWillAppear(){
